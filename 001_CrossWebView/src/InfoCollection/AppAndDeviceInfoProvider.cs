@@ -1,6 +1,8 @@
 using CrossWebView.Core;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CrossWebView.InfoCollection.AppAndDeviceInfoProvider))]
+
 namespace CrossWebView.InfoCollection {
     /// <summary>
     /// Each value is read once, when the instance is created; NetworkAccess in particular will not
