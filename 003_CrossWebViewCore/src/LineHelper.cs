@@ -30,7 +30,7 @@ public class LineHelper
         // One shared token: the time limit and the first healthy host both cancel all probes still
         // running.
         cts.CancelAfter(timeout);
-        var hosts = await Task.WhenAll(Hosts.AsParallel().WithCancellation(cts.Token).Select(async host =>
+        var hosts = await Task.WhenAll(Hosts.AsParallel().AsOrdered().Select(async host =>
         {
             var timer = new Stopwatch();
             timer.Start();
