@@ -39,6 +39,16 @@ public class HostPlatform : IPlatformServices
     }
 
     /// <summary>
+    /// Reads a launch image's bytes, as the image renderer would.
+    /// </summary>
+    public static async Task<byte[]> ReadImageAsync(ImageSource image)
+    {
+        var bytes = new MemoryStream();
+        await (await ((StreamImageSource)image).Stream(CancellationToken.None)).CopyToAsync(bytes);
+        return bytes.ToArray();
+    }
+
+    /// <summary>
     /// Makes the calling thread the main thread and runs what is posted to it, until the process ends.
     /// </summary>
     public void Run()

@@ -59,8 +59,6 @@ async void ShowLaunchImage(ImageSource? image)
 {
     if (image is StreamImageSource streamImage)
     {
-        var bytes = new MemoryStream();
-        await (await streamImage.Stream(CancellationToken.None)).CopyToAsync(bytes);
-        Console.WriteLine($"launch image {bytes.Length} bytes");
+        Console.WriteLine($"launch image {(await HostPlatform.ReadImageAsync(streamImage)).Length} bytes");
     }
 }

@@ -55,13 +55,6 @@ static class Host
         return false;
     }
 
-    public static async Task<byte[]> ReadAsync(ImageSource image)
-    {
-        var bytes = new MemoryStream();
-        await (await ((StreamImageSource)image).Stream(CancellationToken.None)).CopyToAsync(bytes);
-        return bytes.ToArray();
-    }
-
     /// <summary>
     /// Opens MainPage as App does, with the line and log helpers registered for these hosts and
     /// this log server, and records the scripts it evaluates and the alerts it shows.

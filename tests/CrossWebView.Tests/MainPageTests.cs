@@ -1,4 +1,5 @@
 using System.Text.Json;
+using AndroidHost;
 using CrossWebView.Core;
 using CrossWebView.Core.Configuration;
 using Xamarin.Forms;
@@ -91,7 +92,7 @@ public class MainPageTests
         var htmlLocal = htmlOpened.Page.LaunchImage;
 
         Assert.True(await Host.Until(() => opened.Page.LaunchImage != local));
-        Assert.Equal(image, await Host.ReadAsync(opened.Page.LaunchImage));
+        Assert.Equal(image, await HostPlatform.ReadImageAsync(opened.Page.LaunchImage));
         Assert.True(htmlSite.Received("/launch.jpg"));
         await Task.Delay(1000);
         Assert.Same(htmlLocal, await Host.OnMain(() => htmlOpened.Page.LaunchImage));

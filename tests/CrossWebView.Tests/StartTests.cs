@@ -1,3 +1,4 @@
+using AndroidHost;
 using CrossWebView.ProfileResources;
 using Xunit;
 
@@ -13,6 +14,6 @@ public class StartTests
         Assert.Equal(new[] { "http://127.0.0.1:5081/", "http://127.0.0.1:5082/" }, page.LineHelper.Hosts);
         var local = new MemoryStream();
         ResourceFilenameHelper.ResourceAssembly.GetManifestResourceStream("CrossWebView.ProfileResources.launch.mobile.jpg")!.CopyTo(local);
-        Assert.Equal(local.ToArray(), await Host.ReadAsync(page.LaunchImage));
+        Assert.Equal(local.ToArray(), await HostPlatform.ReadImageAsync(page.LaunchImage));
     }
 }
