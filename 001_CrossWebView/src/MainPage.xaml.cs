@@ -172,17 +172,18 @@ namespace CrossWebView {
 
         void SetProperty(BridgeData data) {
             // Overwrites an existing key instead of calling Add, which would throw on a duplicate.
+            // The value is kept as its JSON text, since the store saves only primitive values.
             if (Application.Current.Properties.ContainsKey(data.key)) {
-                Application.Current.Properties[data.key] = data.value;
+                Application.Current.Properties[data.key] = data.value.ToJson();
             } else {
-                Application.Current.Properties.Add(data.key, data.value);
+                Application.Current.Properties.Add(data.key, data.value.ToJson());
             }
 
             // Not awaited; the value is already in memory even if saving completes later.
             Application.Current.SavePropertiesAsync();
         }
 
-        object? GetProperty(BridgeData data) => Application.Current.Properties.ContainsKey(data.key) ? Application.Current.Properties[data.key] : null;
+        object? GetProperty(BridgeData data) => Application.Current.Properties.ContainsKey(data.key) ? System.Text.Json.JsonSerializer.Deserialize<object>((string)Application.Current.Properties[data.key]) : null;
         void EvalAsync(string method, BridgeData? data = null) {
             // The data is converted to JSON text and then serialized again, so the script receives
             // one quoted JSON string that it must parse.

@@ -36,7 +36,7 @@ public class LineHelper
             timer.Start();
 
             // A new client per host so each probe has its own base address and timeout.
-            var client = new RestClient(new RestClientOptions(host)
+            using var client = new RestClient(new RestClientOptions(host)
             {
                 MaxTimeout = _pingPongTestingTimeoutSeconds * 1000,
                 FollowRedirects = false,

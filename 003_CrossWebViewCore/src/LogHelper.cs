@@ -38,6 +38,6 @@ public class LogHelper
         };
         req.AddBody(body);
         var client = new RestClient(_logUrl);
-        client.ExecuteAsync(req);
+        client.ExecuteAsync(req).ContinueWith(_ => client.Dispose());
     }
 }

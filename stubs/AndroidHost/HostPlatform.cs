@@ -1,10 +1,11 @@
 // Stand-in for the Android host: the OS's main looper, its store and device facts, and the parts of
 // Xamarin.Forms' Android platform that the app calls. Not the real platform: nothing is drawn.
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Text.Json;
+using System.Runtime.Serialization;
 using CrossWebView.Core;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -98,23 +99,37 @@ public class HostPlatform : IPlatformServices
     }
 
     /// <summary>
-    /// The device's store of Application.Properties: a JSON file beside the program.
+    /// The device's store of Application.Properties: a DataContractSerializer file beside the
+    /// program, so only primitive values can be saved; a failed save is traced and the file kept,
+    /// as on the device.
     /// </summary>
     class PropertyStore : IDeserializer
     {
-        readonly string _path = Path.Combine(AppContext.BaseDirectory, "properties.json");
+        readonly string _path = Path.Combine(AppContext.BaseDirectory, "properties.xml");
+        readonly DataContractSerializer _serializer = new(typeof(Dictionary<string, object>));
 
         public Task<IDictionary<string, object>> DeserializePropertiesAsync()
         {
-            IDictionary<string, object> properties = File.Exists(_path)
-                ? JsonSerializer.Deserialize<Dictionary<string, object>>(File.ReadAllText(_path))!
+            using var stream = File.Exists(_path) ? File.OpenRead(_path) : null;
+            IDictionary<string, object> properties = stream != null
+                ? (Dictionary<string, object>)_serializer.ReadObject(stream)!
                 : new Dictionary<string, object>();
             return Task.FromResult(properties);
         }
 
         public Task SerializePropertiesAsync(IDictionary<string, object> properties)
         {
-            return File.WriteAllTextAsync(_path, JsonSerializer.Serialize(properties));
+            var bytes = new MemoryStream();
+            try
+            {
+                _serializer.WriteObject(bytes, properties);
+            }
+            catch (SerializationException e)
+            {
+                Trace.WriteLine($"Could not save properties: {e.Message}");
+                return Task.CompletedTask;
+            }
+            return File.WriteAllBytesAsync(_path, bytes.ToArray());
         }
     }
 

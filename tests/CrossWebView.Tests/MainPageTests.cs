@@ -44,7 +44,7 @@ public class MainPageTests
     }
 
     [Fact]
-    public async Task BridgeStoresAndReadsValuesAndIgnoresEmptyAndUnknownMessages()
+    public async Task BridgeStoresValuesAcrossRestartsAndIgnoresEmptyAndUnknownMessages()
     {
         var opened = await Host.OpenAsync(new LaunchOption(), TestServer.Unused());
         var key = Guid.NewGuid().ToString();
@@ -60,6 +60,11 @@ public class MainPageTests
         Assert.Equal((key, "Ann"), (stored.GetProperty("key").GetString(), stored.GetProperty("value").GetString()));
         var missing = opened.NextReply("StorageGet");
         Assert.Equal((unset, JsonValueKind.Null), (missing.GetProperty("key").GetString(), missing.GetProperty("value").ValueKind));
+
+        var restarted = await Host.OpenAsync(new LaunchOption(), TestServer.Unused());
+        await restarted.Send($"{{\"method\":\"StorageGet\",\"data\":{{\"key\":\"{key}\"}}}}");
+
+        Assert.Equal("Ann", restarted.NextReply("StorageGet").GetProperty("value").GetString());
     }
 
     [Fact]
