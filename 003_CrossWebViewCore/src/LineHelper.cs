@@ -58,17 +58,17 @@ public class LineHelper
                 // passes.
                 result = await TaskWithTimeout(client.ExecuteAsync(req, cts.Token), timeout, cts.Token);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // ignored
             }
 
-            string? h = null;
+            string? healthyHost = null;
             // Healthy only with status 200 and a body containing "pong"; errors and timeouts leave
-            // h null.
+            // healthyHost null.
             if (result is {StatusCode: HttpStatusCode.OK, Content: { }} && result.Content.Contains("pong"))
             {
-                h = host;
+                healthyHost = host;
                 // Cancels the other probes; a host later in the list that already passed can still
                 // win the order-based pick.
                 cts.Cancel();
@@ -76,7 +76,7 @@ public class LineHelper
 
             timer.Stop();
             Trace.WriteLine($"check host: {host} - {result?.StatusCode} - {timer.Elapsed}");
-            return h;
+            return healthyHost;
         }));
         // WhenAll keeps input order, so among hosts that passed, the earliest listed one wins.
         return hosts.FirstOrDefault(x => !string.IsNullOrEmpty(x));
